@@ -24,12 +24,12 @@ namespace NordeLix
                 // MIME conversion is switched off so the Body item can be read as MIME entities.
                 // It is switched back on after the body is built, before the address items are
                 // read.
-                notesSession.ConvertMime = false;
+                session.ConvertMime = false;
                 Domino.NotesItem mimeItem = notesDoc.GetFirstItem("Body");
                 string htmlBody = string.Empty;
                 string body = string.Empty;
                 string bodyType = string.Empty;
-                Domino.NotesDXLExporter dxl = notesSession.CreateDXLExporter();
+                Domino.NotesDXLExporter dxl = session.CreateDXLExporter();
                 // Notes bitmaps are exported as GIF so that each embedded image can later become a
                 // linked resource of the form "image/<type>".
                 dxl.ConvertNotesbitmapsToGIF = true;
@@ -261,7 +261,7 @@ namespace NordeLix
                                 }
                                 else if (node.Name == "frameparent")
                                 {
-                                    htmlBody = htmlBody + ConvertMIMEToAsposeEmailFormat((System.Xml.XmlNode)node) + "</p>";
+                                    htmlBody = htmlBody + recursiveList((System.Xml.XmlNode)node) + "</p>";
                                 }
                             }
 
@@ -561,7 +561,7 @@ namespace NordeLix
                 // the message.
                 msg.HtmlBody = div(htmlBody, "xxxx");
 
-                notesSession.ConvertMime = true;
+                session.ConvertMime = true;
 
                 #region BCC
 

@@ -90,7 +90,7 @@ namespace NordeLix
             MapiContact con = new MapiContact();
             try
             {
-                con.Body = getItemValuexml(Mail.GetItemValue("Firstname"));
+                con.Body = ConvertToPlainHTML(Mail.GetItemValue("Firstname"));
             }
             catch (Exception ex)
             {
@@ -571,9 +571,10 @@ namespace NordeLix
             #endregion
 
             MemoryStream stream = new MemoryStream();
-            // The contact is written as vCard and read back into a MapiMessage. Everything set
-            // above reaches the result only through that format.
-            con.Save(stream, ContactSaveFormat.Vcf);
+            // The contact is written as MSG and read back into a MapiMessage from the start of the
+            // stream. Everything set above reaches the result only through that format.
+            con.Save(stream, ContactSaveFormat.Msg);
+            stream.Position = 0;
             return MapiMessage.FromStream(stream);
         }
         #endregion

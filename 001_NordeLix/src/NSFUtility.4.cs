@@ -38,7 +38,7 @@ namespace NordeLix
             }
 			
 			string sender;
-			sender = GetFirstValue(Mail.GetItemValue("From"));
+			sender = DisplayString(Mail.GetItemValue("From"));
 			// A quoted From value has the quotes, slashes and "cn=" removed. Unquoted values are
 			// kept as they are.
 			if (sender.Contains("\""))
@@ -47,7 +47,7 @@ namespace NordeLix
 			}
 				
 			using (MapiCalendar calendar = new MapiCalendar(string.Empty, string.Empty, string.Empty,
-                DateTime.Now, DateTime.Now, sender, recipients))
+                new DateTime(), new DateTime(), sender, recipients))
             {
             // Configure mail message
             try
@@ -58,7 +58,7 @@ namespace NordeLix
             {}
             try
             {
-                calendar.Location = GetFirstValue(Mail.GetItemValue("Location"));
+                calendar.Location = DisplayString(Mail.GetItemValue("Location"));
             }
             catch (Exception)
             {}
@@ -90,7 +90,7 @@ namespace NordeLix
                 
                 object[] weekdays = Mail.GetItemValue("WeekDays");
                
-                if ((string)GetFirstValue(Mail.GetItemValue("RecurType")) == "Weekly")
+                if ((string)DisplayString(Mail.GetItemValue("RecurType")) == "Weekly")
                 {
                     foreach (object val in weekdays) 
 					{
@@ -102,8 +102,8 @@ namespace NordeLix
                     // then the count becomes 3.
                     if (cc.Contains(calendar.Subject + weeks))
                     {
-                        calendar.StartDate = Convert.ToDateTime(GetValueAt(Mail.GetItemValue("StartDateTime"), (int)cc[calendar.Subject + weeks]));
-                        calendar.EndDate = Convert.ToDateTime(GetValueAt(Mail.GetItemValue("EndDateTime"), (int)cc[calendar.Subject + weeks]));
+                        calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)cc[calendar.Subject + weeks]));
+                        calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)cc[calendar.Subject + weeks]));
                         // The count is advanced after both dates are read so start and end come
                         // from the same occurrence.
                         cc[calendar.Subject + weeks] = ((int)cc[calendar.Subject + weeks]) + 1;
@@ -113,14 +113,14 @@ namespace NordeLix
                         // The first entry for a key takes the first occurrence and leaves the
                         // count at 1, so the next entry with that key reads index 1.
                         cc.Add(calendar.Subject + weeks, 1);
-                        calendar.StartDate = Convert.ToDateTime(GetFirstValue(Mail.GetItemValue("StartDateTime")));
-                        calendar.EndDate = Convert.ToDateTime(GetFirstValue(Mail.GetItemValue("EndDateTime")));
+                        calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                        calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                     }
                 }
                 else
                 {
-                    calendar.StartDate = Convert.ToDateTime(GetFirstValue(Mail.GetItemValue("StartDateTime")));
-                    calendar.EndDate = Convert.ToDateTime(GetFirstValue(Mail.GetItemValue("EndDateTime")));
+                    calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                    calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                 }
             }
             if (Mail.HasEmbedded)
@@ -148,6 +148,7 @@ namespace NordeLix
                 // Saving to MSG and reading it back turns the calendar into a MapiMessage. The
                 // sender address is set on the result after the reload.
                 calendar.Save(mem, AppointmentSaveFormat.Msg);
+                mem.Position = 0;
                 MapiMessage message = MapiMessage.FromStream(mem);
                 message.SenderEmailAddress = Convert.ToString(sender);
                 return message;

@@ -22,7 +22,7 @@ namespace NordeLix
 
             try
             {
-                Calendar.Location = GetValue(Mail.GetItemValue("Location"));
+                Calendar.Location = DisplayString(Mail.GetItemValue("Location"));
             }
 #pragma warning disable 168
             catch (Exception ex)
@@ -69,7 +69,7 @@ namespace NordeLix
                 object[] attendees = (object[])Mail.GetItemValue("RequiredAttendees");
                 // Entries with an ApptUnid take their dates as stored and are never shifted or
                 // counted.
-                if (GetValue(Mail.GetItemValue("ApptUnid")) == "")
+                if (DisplayString(Mail.GetItemValue("ApptUnid")) == "")
                 {
                     foreach (var item in attendees)
                     {
@@ -90,20 +90,20 @@ namespace NordeLix
                         // The first instance keeps its own dates and stores 1, so the next
                         // instance is moved one day.
                         eventCount.Add(Calendar.Subject + x, 1);
-                        Calendar.StartDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("StartDateTime")));
-                        Calendar.EndDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("EndDateTime")));
+                        Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                        Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                     }
                 }
                 else
                 {
-                    Calendar.StartDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("StartDateTime")));
-                    Calendar.EndDate = Convert.ToDateTime(GetValue(Mail.GetItemValue("EndDateTime")));
+                    Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
+                    Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                 }
             }
 
 
             String MeetingStatus = String.Empty;
-            MeetingStatus = GetValue(Mail.GetItemValue("MeetingStatus"));
+            MeetingStatus = DisplayString(Mail.GetItemValue("MeetingStatus"));
             if (MeetingStatus.Contains("10"))
             {
 

@@ -65,6 +65,7 @@ namespace NordeLix
             }
             MemoryStream stream = new MemoryStream();
             note.Save(stream, Aspose.Email.Outlook.NoteSaveFormat.Msg);
+            stream.Position = 0;
             return Aspose.Email.Outlook.MapiMessage.FromStream(stream);
         }
 
@@ -128,6 +129,7 @@ namespace NordeLix
             }
             MemoryStream stream = new MemoryStream();
             task.Save(stream, Aspose.Email.Outlook.TaskSaveFormat.Msg);
+            stream.Position = 0;
             return Aspose.Email.Outlook.MapiMessage.FromStream(stream);
         }
 

@@ -147,7 +147,7 @@ namespace NordeLix
                 while (entity != null)
                 {
                     RecursiveEntityWrite(sw, entity);
-                    entity = entity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH);
+                    entity = entity.GetNextSibling();
                 }
                 sw.WriteLine(mEntity.BoundaryEnd);
                 sw.Flush();
@@ -198,7 +198,7 @@ namespace NordeLix
                         try
                         {
                             RecursiveEntityWrite(sw, entity);
-                            entity = entity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH);
+                            entity = entity.GetNextSibling();
                         }
                         catch (System.Exception)
                         {
@@ -244,7 +244,7 @@ namespace NordeLix
                     //MIME Extraction Logic: Html formatted multiple document images in non-MIME Format
                 else
                 {
-                    return ToMapiMessage_NonMIME(Mail);
+                    return ConvertMIMEToAsposeEmailFormat(Mail);
                 }
             }//end using memstream
             MapiMessage msgMapi = MapiMessage.FromMailMessage(msgIn);

@@ -10,6 +10,7 @@ namespace GarvaVex
     internal TextBox TextBox1;
     private Button btnCancel;
     private Button btnActivate;
+    private Button btnBuyNow;
     private Panel panel1;
     private PictureBox pictureBox1;
     private Label label1;
@@ -21,6 +22,7 @@ namespace GarvaVex
       this.TextBox1 = new TextBox();
       this.btnCancel = new Button();
       this.btnActivate = new Button();
+      this.btnBuyNow = new Button();
       this.panel1 = new Panel();
       this.pictureBox1 = new PictureBox();
       this.label1 = new Label();
@@ -31,6 +33,7 @@ namespace GarvaVex
       this.groupBox1.Controls.Add((Control) this.TextBox1);
       this.groupBox1.Controls.Add((Control) this.btnCancel);
       this.groupBox1.Controls.Add((Control) this.btnActivate);
+      this.groupBox1.Controls.Add((Control) this.btnBuyNow);
       this.groupBox1.Location = new Point(144, 58);
       this.groupBox1.Name = "groupBox1";
       this.groupBox1.Size = new Size(346, 181);
@@ -64,6 +67,17 @@ namespace GarvaVex
       this.btnActivate.Text = "Activate";
       this.btnActivate.UseVisualStyleBackColor = false;
       this.btnActivate.Click += new System.EventHandler(BtnActivate_Click);
+      this.btnBuyNow.BackColor = Color.FromArgb(43, 45, 64);
+      this.btnBuyNow.FlatStyle = FlatStyle.Flat;
+      this.btnBuyNow.Font = new Font("Microsoft Sans Serif", 9.75f);
+      this.btnBuyNow.ForeColor = Color.White;
+      this.btnBuyNow.Location = new Point(90, 138);
+      this.btnBuyNow.Name = "btnBuyNow";
+      this.btnBuyNow.Size = new Size(166, 30);
+      this.btnBuyNow.TabIndex = 97;
+      this.btnBuyNow.Text = "Buy Now";
+      this.btnBuyNow.UseVisualStyleBackColor = false;
+      this.btnBuyNow.Click += new System.EventHandler(Button2_Click);
       this.panel1.BackColor = Color.FromArgb(43, 45, 64);
       this.panel1.Controls.Add((Control) this.pictureBox1);
       this.panel1.Location = new Point(-1, -17);

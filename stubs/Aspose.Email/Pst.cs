@@ -1,0 +1,94 @@
+// Stand-in for Aspose.Email's PST writer: no served package writes PST, so the file at the given
+// path is plain text that holds the store's display name, each folder and every added message (MIME).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Aspose.Email.Outlook;
+
+namespace Aspose.Email.Outlook.Pst
+{
+    public enum FileFormatVersion { Unicode }
+
+    public enum StandardIpmFolder { Inbox }
+
+    public class PersonalStorage : IDisposable
+    {
+        private readonly string path;
+        internal readonly List<FolderInfo> Folders = new List<FolderInfo>();
+
+        private PersonalStorage(string path)
+        {
+            this.path = path;
+            Store = new MessageStore(this);
+            Write();
+        }
+
+        public MessageStore Store { get; }
+
+        public static PersonalStorage Create(string path, FileFormatVersion version) => new PersonalStorage(path);
+
+        public FolderInfo CreatePredefinedFolder(string name, StandardIpmFolder folder)
+        {
+            FolderInfo info = new FolderInfo(this, name);
+            Folders.Add(info);
+            Write();
+            return info;
+        }
+
+        internal void Write()
+        {
+            using (StreamWriter writer = new StreamWriter(path))
+            {
+                writer.WriteLine("Store: " + Store.DisplayName);
+                foreach (FolderInfo folder in Folders)
+                {
+                    writer.WriteLine("Folder: " + folder.Name);
+                    foreach (string message in folder.Messages)
+                    {
+                        writer.WriteLine("Message: " + folder.Name);
+                        writer.WriteLine(message);
+                    }
+                }
+            }
+        }
+
+        public void Dispose() => Write();
+    }
+
+    public class MessageStore
+    {
+        private readonly PersonalStorage storage;
+
+        internal MessageStore(PersonalStorage storage) => this.storage = storage;
+
+        internal string DisplayName { get; private set; } = string.Empty;
+
+        public void ChangeDisplayName(string name)
+        {
+            DisplayName = name;
+            storage.Write();
+        }
+    }
+
+    public class FolderInfo
+    {
+        private readonly PersonalStorage storage;
+        internal readonly List<string> Messages = new List<string>();
+
+        internal FolderInfo(PersonalStorage storage, string name)
+        {
+            this.storage = storage;
+            Name = name;
+        }
+
+        internal string Name { get; }
+
+        public void AddMessage(MapiMessage message)
+        {
+            MemoryStream mime = new MemoryStream();
+            message.ToMailMessage(null).WriteTo(mime);
+            Messages.Add(System.Text.Encoding.UTF8.GetString(mime.ToArray()));
+            storage.Write();
+        }
+    }
+}
