@@ -97,6 +97,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ExportingAgain_ANameEndingInACount_CountsOn()
+        {
+            string database = Sample.Write(Sample.Item("Form", "<text>Memo</text>") + Sample.Item("Subject", "<text>Report (2)</text>"));
+            Program.Main(new[] { database, "eml", folder, "Subject" });
+            Program.Main(new[] { database, "eml", folder, "Subject" });
+
+            Assert.True(File.Exists(Path.Combine(folder, "Report (3).eml")));
+        }
+
+        [Fact]
         public void DateFilter_KeepsBothEndDays()
         {
             Assert.Equal(new[] { "Team standup (1).eml", "Team standup.eml" }, Export("eml", folder, "Subject", "2026-12-07", "2026-12-09"));

@@ -43,6 +43,7 @@ namespace Tests
             Assert.Equal("dave@acme.example", message.SenderEmailAddress);
             Assert.Equal("Eve White@DC=Acme, frank@acme.example", mail.To.Trim());
             Assert.Equal("Gina Green@DC=Acme", mail.CC.Trim());
+            Assert.Equal("Hal King@DC=Acme, ivy@acme.example", mail.Bcc.Trim());
             Assert.Equal(Sample.Local(12, 4, 12, 0), message.DeliveryTime);
             Attachment attachment = Assert.Single(mail.Attachments);
             Assert.Equal("menu.txt", attachment.Name);
