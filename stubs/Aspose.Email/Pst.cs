@@ -14,33 +14,28 @@ namespace Aspose.Email.Outlook.Pst
     public class PersonalStorage : IDisposable
     {
         private readonly string path;
-        internal readonly List<FolderInfo> Folders = new List<FolderInfo>();
+        private readonly List<FolderInfo> folders = new List<FolderInfo>();
 
-        private PersonalStorage(string path)
-        {
-            this.path = path;
-            Store = new MessageStore(this);
-            Write();
-        }
+        private PersonalStorage(string path) => this.path = path;
 
-        public MessageStore Store { get; }
+        public MessageStore Store { get; } = new MessageStore();
 
         public static PersonalStorage Create(string path, FileFormatVersion version) => new PersonalStorage(path);
 
         public FolderInfo CreatePredefinedFolder(string name, StandardIpmFolder folder)
         {
-            FolderInfo info = new FolderInfo(this, name);
-            Folders.Add(info);
-            Write();
+            FolderInfo info = new FolderInfo(name);
+            folders.Add(info);
             return info;
         }
 
-        internal void Write()
+        /// <summary>Writes the file, with what was added so far.</summary>
+        public void Dispose()
         {
             using (StreamWriter writer = new StreamWriter(path))
             {
                 writer.WriteLine("Store: " + Store.DisplayName);
-                foreach (FolderInfo folder in Folders)
+                foreach (FolderInfo folder in folders)
                 {
                     writer.WriteLine("Folder: " + folder.Name);
                     foreach (string message in folder.Messages)
@@ -51,35 +46,20 @@ namespace Aspose.Email.Outlook.Pst
                 }
             }
         }
-
-        public void Dispose() => Write();
     }
 
     public class MessageStore
     {
-        private readonly PersonalStorage storage;
-
-        internal MessageStore(PersonalStorage storage) => this.storage = storage;
-
         internal string DisplayName { get; private set; } = string.Empty;
 
-        public void ChangeDisplayName(string name)
-        {
-            DisplayName = name;
-            storage.Write();
-        }
+        public void ChangeDisplayName(string name) => DisplayName = name;
     }
 
     public class FolderInfo
     {
-        private readonly PersonalStorage storage;
         internal readonly List<string> Messages = new List<string>();
 
-        internal FolderInfo(PersonalStorage storage, string name)
-        {
-            this.storage = storage;
-            Name = name;
-        }
+        internal FolderInfo(string name) => Name = name;
 
         internal string Name { get; }
 
@@ -88,7 +68,6 @@ namespace Aspose.Email.Outlook.Pst
             MemoryStream mime = new MemoryStream();
             message.ToMailMessage(null).WriteTo(mime);
             Messages.Add(System.Text.Encoding.UTF8.GetString(mime.ToArray()));
-            storage.Write();
         }
     }
 }

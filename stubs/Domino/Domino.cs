@@ -58,17 +58,23 @@ namespace Domino
 
         public string UniversalID => Children(Element).Where(e => e.LocalName == "noteinfo").Select(e => e.GetAttribute("unid")).FirstOrDefault() ?? string.Empty;
 
-        /// <summary>DXL keeps the Form item as the document's form attribute.</summary>
+        private object[] items;
+
+        /// <summary>Read once. DXL keeps the Form item as the document's form attribute.</summary>
         public object[] Items
         {
             get
             {
-                List<NotesItem> items = Children(Element).Where(e => e.LocalName == "item").Select(e => new NotesItem(this, e)).ToList();
-                if (Element.HasAttribute("form") && !items.Any(i => IsNamed(i, "Form")))
+                if (items == null)
                 {
-                    items.Add(new NotesItem(this, "Form", new object[] { Element.GetAttribute("form") }));
+                    List<NotesItem> list = Children(Element).Where(e => e.LocalName == "item").Select(e => new NotesItem(this, e)).ToList();
+                    if (Element.HasAttribute("form") && !list.Any(i => IsNamed(i, "Form")))
+                    {
+                        list.Add(new NotesItem(this, "Form", new object[] { Element.GetAttribute("form") }));
+                    }
+                    items = list.ToArray();
                 }
-                return items.ToArray();
+                return items;
             }
         }
 
