@@ -44,7 +44,7 @@ namespace Tests
         {
             Export("rtf", folder, "Subject");
 
-            Assert.Equal("The report is attached.", Read("Quarterly report.rtf").Trim());
+            Assert.Equal(@"{\rtf1\ansi The report is attached.}", Read("Quarterly report.rtf"));
         }
 
         [Fact]
@@ -72,11 +72,11 @@ namespace Tests
         [Theory]
         [InlineData("Subject", "Quarterly report")]
         [InlineData("Subject+Date(YYYY-MM-DD)", "Quarterly report (2026-12-01)")]
-        [InlineData("Subject+Date(DD-MM-YYYY)", "Quarterly report ({d})")]
+        [InlineData("Subject+Date(DD-MM-YYYY)", "Quarterly report (01-12-2026)")]
         [InlineData("Date(YYYY-MM-DD)+Subject", " (2026-12-01) Quarterly report")]
-        [InlineData("From+Subject+Date(DD-MM-YYYY)", "Ann Smith-Quarterly report ({d})")]
+        [InlineData("From+Subject+Date(DD-MM-YYYY)", "Ann Smith-Quarterly report (01-12-2026)")]
         [InlineData("From+Subject+Date(YYYY-MM-DD)", "Ann Smith-Quarterly report (2026-12-01)")]
-        [InlineData("Date(DD-MM-YYYY)+From+Subject", " ({d}) Ann Smith-Quarterly report")]
+        [InlineData("Date(DD-MM-YYYY)+From+Subject", " (01-12-2026) Ann Smith-Quarterly report")]
         [InlineData("Date(YYYY-MM-DD)+From+Subject", " (2026-12-01) Ann Smith-Quarterly report")]
         [InlineData("", "Quarterly report ({d})")]
         public void NamingConventions(string convention, string name)

@@ -45,9 +45,21 @@ namespace Tests
             Assert.Equal("Gina Green@DC=Acme", mail.CC.Trim());
             Assert.Equal("Hal King@DC=Acme, ivy@acme.example", mail.Bcc.Trim());
             Assert.Equal(Sample.Local(12, 4, 12, 0), message.DeliveryTime);
+            Assert.Equal("Shall we meet at noon?", mail.Body.Trim());
             Attachment attachment = Assert.Single(mail.Attachments);
             Assert.Equal("menu.txt", attachment.Name);
             Assert.Equal("Soup of the day\n", Encoding.ASCII.GetString(Sample.Bytes(attachment)));
+        }
+
+        [Fact]
+        public void RichTextBody_WithAPictureOrQuotedText_KeepsItsText()
+        {
+            NotesDocument[] mails = Sample.Documents(Sample.Write(
+                Sample.Item("Body", "<richtext><par>See the chart.</par><par><picture width=\"1px\" height=\"1px\"><gif>R0lGODlhAQABAAAAACw=</gif></picture></par></richtext>"),
+                Sample.Item("Body", "<richtext><par>Use mode=\"fast\".</par></richtext>")));
+
+            Assert.Contains("See the chart.", Sample.Mail(utility.ToMapiMessage(mails[0])).Body);
+            Assert.Equal("Use mode=\"fast\".", Sample.Mail(utility.ToMapiMessage(mails[1])).Body);
         }
 
         [Fact]
@@ -55,7 +67,7 @@ namespace Tests
         {
             MailMessage mail = Sample.Mail(utility.ToMapiContact(documents[2]));
 
-            Assert.Equal("Ivy", mail.Body.Trim());
+            Assert.Equal("Met at the fair.", mail.Body.Trim());
             Assert.Equal("Ivy", mail.Headers["X-Item-NameInfo.GivenName"]);
             Assert.Equal("Moss", mail.Headers["X-Item-NameInfo.Surname"]);
             Assert.Equal("Acme", mail.Headers["X-Item-ProfessionalInfo.CompanyName"]);

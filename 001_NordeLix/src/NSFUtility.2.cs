@@ -12,7 +12,7 @@ namespace NordeLix
     {
         /// <summary>
         /// Builds an Outlook message from one mail document. The body comes from one of two
-        /// sources: the DXL export of the document when it has any "item" elements, or otherwise
+        /// sources: the DXL export of the document when it has any "picture" elements, or otherwise
         /// the MIME entities of the Body item. Recipients, sender, subject, dates and $FILE
         /// attachments are copied after the body is built.
         /// </summary>
@@ -38,7 +38,7 @@ namespace NordeLix
                 System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
                 xmldoc.InnerXml = strdxl;
                 List<SubSubAttachment> sSAList = new List<SubSubAttachment>();
-                System.Xml.XmlNodeList xnodlsubSub = xmldoc.GetElementsByTagName("item");
+                System.Xml.XmlNodeList xnodlsubSub = xmldoc.GetElementsByTagName("picture");
                 XmlNodeList hotspotLst = xmldoc.GetElementsByTagName("hotspotbegin");
                 bool istherehotspot = false;
                 if (hotspotLst.Count > 0)
@@ -169,19 +169,19 @@ namespace NordeLix
 
 
 
-                // This path runs whenever the DXL export contains any "item" element. The MIME
+                // This path runs whenever the DXL export contains any "picture" element. The MIME
                 // path below is only reached when it contains none.
                 if (xnodlsubSub.Count > 0 || xnodlsubSub.Count > 0 & istherehotspot == true)
                 {
                     try
                     {
-                        int cnt = 0;
+                        int cnt = sSAList.Count;
 
                         foreach (System.Xml.XmlNode nd in xnodlsubSub)
                         {
                             string xmlTags = string.Empty;
-                            // The content ID is the universal ID followed by a per-item counter
-                            // that starts again at zero in this pass.
+                            // The content ID is the universal ID followed by a per-picture counter
+                            // that goes on after the hotspot images' counter.
                             string imgname = notesDoc.UniversalID.ToString() + (cnt++).ToString();
                             foreach (System.Xml.XmlNode imgAttr in nd.Attributes)
                             {
@@ -279,7 +279,8 @@ namespace NordeLix
                     }
                     catch (Exception excll)
                     {
-
+                        // When the DXL body cannot be built, the Body item's text stands in for it.
+                        htmlBody = ConvertToPlainHTML(notesDoc.GetItemValue("Body"));
                     }
                 }
                 else if (mimeItem != null)
@@ -439,9 +440,10 @@ namespace NordeLix
                             // Quoted-printable soft line breaks and escape sequences are stripped
                             // as literal text. The order matters: "=20>" is removed before "=20"
                             // becomes a space. Similarly, "=0A" and "=0D" are handled before the
-                            // broader "=0" removes whatever is left.
+                            // broader "=0" removes whatever is left. An encoded "=3D\"" goes back to
+                            // "=\"", so attribute values keep their quotes.
                             htmlBody = htmlBody.Replace("=\r\n", string.Empty);
-                            htmlBody = htmlBody.Replace("=\"", string.Empty);
+                            htmlBody = htmlBody.Replace("=3D\"", "=\"");
                             htmlBody = htmlBody.Replace("3D\"panel\"", string.Empty);
                             htmlBody = htmlBody.Replace("=2E", string.Empty);
                             htmlBody = htmlBody.Replace("=20>", string.Empty);
@@ -481,7 +483,7 @@ namespace NordeLix
                             if (body != null && body != string.Empty)
                             {
                                 body = body.Replace("=\r\n", string.Empty);
-                                body = body.Replace("=\"", string.Empty);
+                                body = body.Replace("=3D\"", "=\"");
                                 body = body.Replace("3D\"panel\"", string.Empty);
                                 body = body.Replace("=2E", string.Empty);
                                 body = body.Replace("=20>", string.Empty);
@@ -895,10 +897,12 @@ namespace NordeLix
                                         {
                                             continue;
                                         }
-                                        // The file is extracted into the temp folder, and the
-                                        // attachment is created from that file path.
+                                        // The file is extracted into the temp folder, the
+                                        // attachment is created from that file path, and the
+                                        // file is then deleted.
                                         notesDoc.GetAttachment(objs[j].ToString()).ExtractFile(fileName);
                                         msg.AddAttachment(new Attachment(fileName));
+                                        File.Delete(fileName);
                                     }
                                     catch (Exception ex)
                                     { }

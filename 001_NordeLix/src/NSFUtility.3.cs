@@ -46,10 +46,8 @@ namespace NordeLix
                                 sValue = (r.Attributes.GetNamedItem("bgcolor")) != null ? (r.Attributes.GetNamedItem("bgcolor")).Value : "white";
                                 query = (r.Attributes.GetNamedItem("width")) != null ? (r.Attributes.GetNamedItem("width")).Value : "5%";
                                 iColspan = (r.Attributes.GetNamedItem("colspan")) != null ? (r.Attributes.GetNamedItem("colspan")).Value : "1";
-                                // A colspan that is not an integer makes ToInt32 throw. The catch
-                                // then moves on to the next child, and whatever was already
-                                // appended for that row stays in the output.
-                                if (Convert.ToInt32(iColspan) > 1)
+                                // A colspan that is not an integer is treated as 1.
+                                if (int.TryParse(iColspan, out int span) && span > 1)
                                 {
                                     // The colspan attribute is written only when it is above 1.
                                     htmlTable = htmlTable + @"<td colspan=" + iColspan + @" bgcolor=" + sValue + @" width=" + query + @">";
@@ -90,7 +88,7 @@ namespace NordeLix
             MapiContact con = new MapiContact();
             try
             {
-                con.Body = ConvertToPlainHTML(Mail.GetItemValue("Firstname"));
+                con.Body = ConvertToPlainHTML(Mail.GetItemValue("Body"));
             }
             catch (Exception ex)
             {

@@ -39,7 +39,7 @@ namespace NordeLix
                 }
                 if (item.Name == Strings.Get(-157314011))
                 {
-                    note.Categories[1] = DisplayString(item.Text);
+                    note.Categories[1] = DisplayString(item.Values);
                 }
             }
             // Attachments are read only when the document reports embedded objects. Each value of

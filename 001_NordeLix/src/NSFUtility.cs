@@ -29,7 +29,8 @@ namespace NordeLix
             // recognises.
             Encoding encFormat = Encoding.GetEncoding(strEncoding);
 
-            Regex rx = new Regex(@"\\\'\w\w");
+            // Each match is one double-byte character: two hex escapes such as \'b0\'a1.
+            Regex rx = new Regex(@"\\\'\w\w\\\'\w\w");
             string[] strHex;
 
             byte[] bytText = new byte[2];
@@ -38,7 +39,7 @@ namespace NordeLix
 
             while (m.Success)
             {
-                strHex = m.Value.Split('=');
+                strHex = m.Value.Split(new[] { @"\'" }, StringSplitOptions.None);
                 bytText[0] = (byte)Convert.ToInt32(strHex[1], 16);
                 bytText[1] = (byte)Convert.ToInt32(strHex[2], 16);
 
@@ -233,7 +234,7 @@ namespace NordeLix
                     while (mimeEntity != null)
                     {
                         RecursiveEntityRead((sw), mimeEntity);
-                        mimeEntity = mimeEntity.GetNextEntity(SEARCH_PATH.SEARCH_DEPTH);
+                        mimeEntity = mimeEntity.GetNextSibling();
                     }
                     // Rewind the stream before loading, since the writer left it at the end of the
                     // written MIME text.

@@ -193,7 +193,7 @@ namespace GarvaVex
             {
                 // Subjects longer than 25 characters are cut to their first 24. A 30-character
                 // subject keeps 24 characters, while a 25-character one is kept whole.
-                string subject = message.Subject.Length > 25 ? message.Subject.Substring(0, 24) : message.Subject;
+                string subject = message.Subject?.Length > 25 ? message.Subject.Substring(0, 24) : message.Subject;
                 if (subject == "" || subject == null)
                 {
                     subject = "(no subject)";
@@ -225,10 +225,9 @@ namespace GarvaVex
                         SaveAs(message, DestinationPath + "/" + (subject + " (" + message.DeliveryTime.ToString("s").Substring(0, 10) + ")").Replace(":", "-"), Format);
                         break;
                     case "Subject+Date(DD-MM-YYYY)":
-                        // The "d" short date follows the current culture, so its order and
-                        // separators vary. Slashes become dashes, and the Replace after it turns
-                        // any colon into a dash.
-                        SaveAs(message, DestinationPath + "/" + (subject + " (" + message.DeliveryTime.ToString("d").Replace('/', '-') + ")").Replace(":", "-"), Format);
+                        // The date is day, month, year with dashes, whatever the culture; the
+                        // Replace after it turns any colon into a dash.
+                        SaveAs(message, DestinationPath + "/" + (subject + " (" + message.DeliveryTime.ToString("dd-MM-yyyy") + ")").Replace(":", "-"), Format);
                         break;
                     case "Date(YYYY-MM-DD)+Subject":
                         // With the date first, the name starts with a space and a parenthesis,
@@ -236,13 +235,13 @@ namespace GarvaVex
                         SaveAs(message, DestinationPath + "/" + (" (" + message.DeliveryTime.ToString("s").Substring(0, 10) + ") " + subject).Replace(":", "-"), Format);
                         break;
                     case "From+Subject+Date(DD-MM-YYYY)":
-                        SaveAs(message, DestinationPath + "/" + (sender + "-" + subject + " (" + message.DeliveryTime.ToString("d").Replace('/', '-') + ")").Replace(":", "-"), Format);
+                        SaveAs(message, DestinationPath + "/" + (sender + "-" + subject + " (" + message.DeliveryTime.ToString("dd-MM-yyyy") + ")").Replace(":", "-"), Format);
                         break;
                     case "From+Subject+Date(YYYY-MM-DD)":
                         SaveAs(message, DestinationPath + "/" + (sender + "-" + subject + " (" + message.DeliveryTime.ToString("s").Substring(0, 10) + ")").Replace(":", "-"), Format);
                         break;
                     case "Date(DD-MM-YYYY)+From+Subject":
-                        SaveAs(message, DestinationPath + "/" + (" (" + message.DeliveryTime.ToString("d").Replace('/', '-') + ") " + sender + "-" + subject).Replace(":", "-"), Format);
+                        SaveAs(message, DestinationPath + "/" + (" (" + message.DeliveryTime.ToString("dd-MM-yyyy") + ") " + sender + "-" + subject).Replace(":", "-"), Format);
                         break;
                     case "Date(YYYY-MM-DD)+From+Subject":
                         SaveAs(message, DestinationPath + "/" + (" (" + message.DeliveryTime.ToString("s").Substring(0, 10) + ") " + sender + "-" + subject).Replace(":", "-"), Format);
@@ -280,9 +279,11 @@ namespace GarvaVex
                     using (FileStream file = new FileStream(AppendFileNumberIfExists(path + ".rtf", ".rtf"), FileMode.Create))
                     using (TextWriter tw = new StreamWriter(file))
                     {
-                        // The RTF file receives the message body text as it is, with no RTF markup
-                        // added.
-                        tw.Write(tempmessage.Body);
+                        // The body text becomes an RTF document: backslashes and braces are
+                        // escaped, line breaks become paragraphs, and characters beyond ASCII
+                        // become Unicode escapes.
+                        string text = Regex.Replace((tempmessage.Body ?? string.Empty).Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}"), @"\r?\n", @"\par ");
+                        tw.Write(@"{\rtf1\ansi " + Regex.Replace(text, @"[^\x00-\x7F]", m => @"\u" + (short)m.Value[0] + "?") + "}");
                         tw.Flush();
                     }
                     break;
