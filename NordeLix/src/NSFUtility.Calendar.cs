@@ -65,7 +65,7 @@ namespace NordeLix
             // from the item values instead.
             if (Calendar.StartDate == new DateTime())
             {
-                String x = String.Empty;
+                String attendeesKey = String.Empty;
                 object[] attendees = (object[])Mail.GetItemValue("RequiredAttendees");
                 // Entries with an ApptUnid take their dates as stored and are never shifted or
                 // counted.
@@ -73,23 +73,23 @@ namespace NordeLix
                 {
                     foreach (var item in attendees)
                     {
-                        x += item.ToString();
+                        attendeesKey += item.ToString();
                     }
                     // The key is the subject plus all required attendees joined together, and it
                     // is built before the status is appended to the subject, so repeated instances
                     // of one meeting map to one key. Each later instance is shifted by the count
                     // of earlier ones: the third instance is moved 2 days.
-                    if (eventCount.Contains(Calendar.Subject + x))
+                    if (eventCount.Contains(Calendar.Subject + attendeesKey))
                     {
-                        Calendar.StartDate = Convert.ToDateTime(AddDays(Mail.GetItemValue("StartDateTime"), (int)eventCount[Calendar.Subject + x]));
-                        Calendar.EndDate = Convert.ToDateTime(AddDays(Mail.GetItemValue("EndDateTime"), (int)eventCount[Calendar.Subject + x]));
-                        eventCount[Calendar.Subject + x] = (int)eventCount[Calendar.Subject + x] + 1;
+                        Calendar.StartDate = Convert.ToDateTime(AddDays(Mail.GetItemValue("StartDateTime"), (int)eventCount[Calendar.Subject + attendeesKey]));
+                        Calendar.EndDate = Convert.ToDateTime(AddDays(Mail.GetItemValue("EndDateTime"), (int)eventCount[Calendar.Subject + attendeesKey]));
+                        eventCount[Calendar.Subject + attendeesKey] = (int)eventCount[Calendar.Subject + attendeesKey] + 1;
                     }
                     else
                     {
                         // The first instance keeps its own dates and stores 1, so the next
                         // instance is moved one day.
-                        eventCount.Add(Calendar.Subject + x, 1);
+                        eventCount.Add(Calendar.Subject + attendeesKey, 1);
                         Calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
                         Calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                     }

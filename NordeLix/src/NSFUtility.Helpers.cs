@@ -10,9 +10,9 @@ namespace NordeLix
 {
     public partial class NSFUtility
     {
-        // Repeated calendar entries seen so far, by subject and weekdays (cc) and by subject and
-        // attendees (eventCount), so each later one takes its own occurrence.
-        private Hashtable cc = new Hashtable();
+        // Repeated calendar entries seen so far, by subject and weekdays (weeklyEntryCount) and
+        // by subject and attendees (eventCount), so each later one takes its own occurrence.
+        private Hashtable weeklyEntryCount = new Hashtable();
         private Hashtable eventCount = new Hashtable();
 
         /// <summary>The first value as a date, moved by the given number of days.</summary>

@@ -21,14 +21,13 @@ namespace NordeLix
         /// "table" add a row, and only their "td" children become cells. Any other child adds
         /// nothing.
         /// </summary>
-        string recursiveList(System.Xml.XmlNode doc)
+        string ToHtmlTable(System.Xml.XmlNode doc)
         {
             string htmlTable = @"<table>";
             System.Xml.XmlNodeList nodes = doc.ChildNodes;
-            string sValue = string.Empty;
-            string query = string.Empty;
-            string iColspan = string.Empty;
-            List<string> columns = new List<string>();
+            string bgcolor = string.Empty;
+            string width = string.Empty;
+            string colspan = string.Empty;
             foreach (System.Xml.XmlNode node in nodes)
             {
                 try
@@ -43,18 +42,18 @@ namespace NordeLix
                             {
                                 // Missing attributes fall back to bgcolor "white", width "5%" and
                                 // colspan "1". Values are copied into the tag without quotes.
-                                sValue = (r.Attributes.GetNamedItem("bgcolor")) != null ? (r.Attributes.GetNamedItem("bgcolor")).Value : "white";
-                                query = (r.Attributes.GetNamedItem("width")) != null ? (r.Attributes.GetNamedItem("width")).Value : "5%";
-                                iColspan = (r.Attributes.GetNamedItem("colspan")) != null ? (r.Attributes.GetNamedItem("colspan")).Value : "1";
+                                bgcolor = (r.Attributes.GetNamedItem("bgcolor")) != null ? (r.Attributes.GetNamedItem("bgcolor")).Value : "white";
+                                width = (r.Attributes.GetNamedItem("width")) != null ? (r.Attributes.GetNamedItem("width")).Value : "5%";
+                                colspan = (r.Attributes.GetNamedItem("colspan")) != null ? (r.Attributes.GetNamedItem("colspan")).Value : "1";
                                 // A colspan that is not an integer is treated as 1.
-                                if (int.TryParse(iColspan, out int span) && span > 1)
+                                if (int.TryParse(colspan, out int span) && span > 1)
                                 {
                                     // The colspan attribute is written only when it is above 1.
-                                    htmlTable = htmlTable + @"<td colspan=" + iColspan + @" bgcolor=" + sValue + @" width=" + query + @">";
+                                    htmlTable = htmlTable + @"<td colspan=" + colspan + @" bgcolor=" + bgcolor + @" width=" + width + @">";
                                 }
                                 else
                                 {
-                                    htmlTable = htmlTable + @"<td bgcolor=" + sValue + @" width=" + query + @">";
+                                    htmlTable = htmlTable + @"<td bgcolor=" + bgcolor + @" width=" + width + @">";
                                 }
                                 // The cell's inner markup is copied as-is, after a line break and
                                 // indentation.

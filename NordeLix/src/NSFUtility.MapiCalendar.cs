@@ -90,29 +90,30 @@ namespace NordeLix
                 
                 object[] weekdays = Mail.GetItemValue("WeekDays");
                
-                if ((string)DisplayString(Mail.GetItemValue("RecurType")) == "Weekly")
+                if (DisplayString(Mail.GetItemValue("RecurType")) == "Weekly")
                 {
                     foreach (object val in weekdays) 
 					{
                         weeks = weeks + val.ToString();
                     }
-                    // cc counts how many entries with this subject and weekday set have been
-                    // converted, so each one with the same key takes the next occurrence's dates.
+                    // weeklyEntryCount counts how many entries with this subject and weekday set
+                    // have been converted, so each one with the same key takes the next
+                    // occurrence's dates.
                     // Example: the third entry with key "Standup" plus its weekdays reads index 2,
                     // then the count becomes 3.
-                    if (cc.Contains(calendar.Subject + weeks))
+                    if (weeklyEntryCount.Contains(calendar.Subject + weeks))
                     {
-                        calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)cc[calendar.Subject + weeks]));
-                        calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)cc[calendar.Subject + weeks]));
+                        calendar.StartDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("StartDateTime"), (int)weeklyEntryCount[calendar.Subject + weeks]));
+                        calendar.EndDate = Convert.ToDateTime(DisplayStringByIndex(Mail.GetItemValue("EndDateTime"), (int)weeklyEntryCount[calendar.Subject + weeks]));
                         // The count is advanced after both dates are read so start and end come
                         // from the same occurrence.
-                        cc[calendar.Subject + weeks] = ((int)cc[calendar.Subject + weeks]) + 1;
+                        weeklyEntryCount[calendar.Subject + weeks] = ((int)weeklyEntryCount[calendar.Subject + weeks]) + 1;
                     }
                     else
                     {
                         // The first entry for a key takes the first occurrence and leaves the
                         // count at 1, so the next entry with that key reads index 1.
-                        cc.Add(calendar.Subject + weeks, 1);
+                        weeklyEntryCount.Add(calendar.Subject + weeks, 1);
                         calendar.StartDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("StartDateTime")));
                         calendar.EndDate = Convert.ToDateTime(DisplayString(Mail.GetItemValue("EndDateTime")));
                     }
@@ -150,7 +151,7 @@ namespace NordeLix
                 calendar.Save(mem, AppointmentSaveFormat.Msg);
                 mem.Position = 0;
                 MapiMessage message = MapiMessage.FromStream(mem);
-                message.SenderEmailAddress = Convert.ToString(sender);
+                message.SenderEmailAddress = sender;
                 return message;
             }
 			

@@ -19,10 +19,10 @@ namespace NordeLix
             // Items are scanned in order, and a later item with a matching name overwrites the
             // value set by an earlier one. The body takes its text from either of two item names,
             // so whichever comes last wins.
-            Array array = (Array)Mail.Items;
-            for (int i = 0; i < array.Length; i++)
+            Array items = (Array)Mail.Items;
+            for (int i = 0; i < items.Length; i++)
             {
-                NotesItem item = (NotesItem)array.GetValue(i);
+                NotesItem item = (NotesItem)items.GetValue(i);
                 if (item.Name == Strings.Get(-157314300))
                 {
                     note.Subject = item.Text;
@@ -46,11 +46,11 @@ namespace NordeLix
             // the matching item names one attachment.
             if (Mail.HasEmbedded)
             {
-                foreach (NotesItem current in (object[])Mail.Items)
+                foreach (NotesItem item in (object[])Mail.Items)
                 {
-                    if (current.Name.Equals(Strings.Get(-157311283)))
+                    if (item.Name.Equals(Strings.Get(-157311283)))
                     {
-                        object[] values = (object[])current.Values;
+                        object[] values = (object[])item.Values;
                         for (int j = 0; j < values.Length; j++)
                         {
                             // Each attachment goes out to a temp file, is read back as bytes, and
@@ -75,10 +75,10 @@ namespace NordeLix
         public Aspose.Email.Outlook.MapiMessage ToMapiTask(NotesDocument Mail)
         {
             Aspose.Email.Outlook.MapiTask task = new Aspose.Email.Outlook.MapiTask();
-            Array array = (Array)Mail.Items;
-            for (int i = 0; i < array.Length; i++)
+            Array items = (Array)Mail.Items;
+            for (int i = 0; i < items.Length; i++)
             {
-                NotesItem item = (NotesItem)array.GetValue(i);
+                NotesItem item = (NotesItem)items.GetValue(i);
                 if (item.Name == Strings.Get(-157314300))
                 {
                     task.Subject = item.Text;
@@ -112,11 +112,11 @@ namespace NordeLix
             }
             if (Mail.HasEmbedded)
             {
-                foreach (NotesItem current in (object[])Mail.Items)
+                foreach (NotesItem item in (object[])Mail.Items)
                 {
-                    if (current.Name.Equals(Strings.Get(-157311283)))
+                    if (item.Name.Equals(Strings.Get(-157311283)))
                     {
-                        object[] values = (object[])current.Values;
+                        object[] values = (object[])item.Values;
                         for (int j = 0; j < values.Length; j++)
                         {
                             string tempFile = TempAttachmentPath(Mail.GetAttachment(values[j].ToString()).Name);
@@ -139,10 +139,10 @@ namespace NordeLix
         public ExchangeTask ToMapiETask(NotesDocument Mail)
         {
             Aspose.Email.Outlook.MapiTask task = new Aspose.Email.Outlook.MapiTask();
-            Array array = (Array)Mail.Items;
-            for (int i = 0; i < array.Length; i++)
+            Array items = (Array)Mail.Items;
+            for (int i = 0; i < items.Length; i++)
             {
-                NotesItem item = (NotesItem)array.GetValue(i);
+                NotesItem item = (NotesItem)items.GetValue(i);
                 if (item.Name == Strings.Get(-157314300))
                 {
                     task.Subject = item.Text;
@@ -177,11 +177,11 @@ namespace NordeLix
             }
             if (Mail.HasEmbedded)
             {
-                foreach (NotesItem current in (object[])Mail.Items)
+                foreach (NotesItem item in (object[])Mail.Items)
                 {
-                    if (current.Name.Equals(Strings.Get(-157311283)))
+                    if (item.Name.Equals(Strings.Get(-157311283)))
                     {
-                        object[] values = (object[])current.Values;
+                        object[] values = (object[])item.Values;
                         for (int j = 0; j < values.Length; j++)
                         {
                             string tempFile = TempAttachmentPath(Mail.GetAttachment(values[j].ToString()).Name);
@@ -194,20 +194,19 @@ namespace NordeLix
             }
             // Only the subject, dates and attachments carry over. Body, categories, completion
             // date and flags stay on the MapiTask alone.
-            ExchangeTask task2 = new ExchangeTask();
-            task2.Subject = task.Subject;
-            task2.StartDate = task.StartDate;
-            task2.DueDate = task.DueDate;
+            ExchangeTask exchangeTask = new ExchangeTask();
+            exchangeTask.Subject = task.Subject;
+            exchangeTask.StartDate = task.StartDate;
+            exchangeTask.DueDate = task.DueDate;
             // Every converted task gets WaitingOnOthers, whatever status the source had.
-            task2.Status = ExchangeTaskStatus.WaitingOnOthers;
-            ExchangeTask local1 = task2;
-            foreach (Aspose.Email.Outlook.MapiAttachment current3 in task.Attachments)
+            exchangeTask.Status = ExchangeTaskStatus.WaitingOnOthers;
+            foreach (Aspose.Email.Outlook.MapiAttachment attachment in task.Attachments)
             {
                 // Each attachment gets its own MemoryStream over the extracted bytes, keeping the
                 // display name as the file name.
-                local1.Attachments.Add(new Aspose.Email.Mail.Attachment(new MemoryStream(current3.Content), current3.DisplayName));
+                exchangeTask.Attachments.Add(new Aspose.Email.Mail.Attachment(new MemoryStream(attachment.Content), attachment.DisplayName));
             }
-            return local1;
+            return exchangeTask;
         }
 
         /// <summary>
@@ -220,7 +219,6 @@ namespace NordeLix
             {
                 return Strings.Get(-157313821);
             }
-            obj.GetType();
             return ((object[])obj)[0].ToString();
         }
 
@@ -234,7 +232,6 @@ namespace NordeLix
             {
                 return Strings.Get(-157313821);
             }
-            o.GetType();
             return ((object[])o)[i].ToString();
         }
 

@@ -38,24 +38,24 @@ namespace NordeLix
                 System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
                 xmldoc.InnerXml = strdxl;
                 List<SubSubAttachment> sSAList = new List<SubSubAttachment>();
-                System.Xml.XmlNodeList xnodlsubSub = xmldoc.GetElementsByTagName("picture");
-                XmlNodeList hotspotLst = xmldoc.GetElementsByTagName("hotspotbegin");
+                System.Xml.XmlNodeList pictures = xmldoc.GetElementsByTagName("picture");
+                XmlNodeList hotspots = xmldoc.GetElementsByTagName("hotspotbegin");
                 bool istherehotspot = false;
-                if (hotspotLst.Count > 0)
+                if (hotspots.Count > 0)
                 {
                     int count = 0;
-                    foreach (System.Xml.XmlNode md in hotspotLst)
+                    foreach (System.Xml.XmlNode hotspot in hotspots)
                     {
                         try
                         {
                             string attrhref = string.Empty;
                             string imgName = string.Empty;
-                            System.Xml.XmlNode firstChildHotSpot = md.FirstChild;
+                            System.Xml.XmlNode firstChildHotSpot = hotspot.FirstChild;
                             foreach (System.Xml.XmlNode imgAttr in firstChildHotSpot.Attributes)
                             {
                                 attrhref = attrhref + " " + imgAttr.Name + "=\"" + imgAttr.Value + "\" ";
                             }
-                            attrhref = attrhref + ">" + md.Attributes.GetNamedItem("href").Value + "</a>";
+                            attrhref = attrhref + ">" + hotspot.Attributes.GetNamedItem("href").Value + "</a>";
                             if (firstChildHotSpot.FirstChild.NextSibling != null && firstChildHotSpot.FirstChild.NextSibling.Name != "data")
                             {
                                 // The content ID is the document's universal ID followed by a
@@ -68,7 +68,7 @@ namespace NordeLix
                                 // before it is stored for the linked resource.
                                 firstChildHotSpot.FirstChild.NextSibling.InnerText = (firstChildHotSpot.FirstChild.NextSibling.InnerText.Trim('\n'));
 
-                                sSAList.Add(new SubSubAttachment(firstChildHotSpot.FirstChild.NextSibling.Name, imgName, firstChildHotSpot.FirstChild.NextSibling.InnerText, md, attrhref));
+                                sSAList.Add(new SubSubAttachment(firstChildHotSpot.FirstChild.NextSibling.Name, imgName, firstChildHotSpot.FirstChild.NextSibling.InnerText, hotspot, attrhref));
                                 istherehotspot = true;
                             }
 
@@ -95,9 +95,9 @@ namespace NordeLix
                             {
                                 // The first child of each item is detached, and its attributes are
                                 // turned into attributes of the anchor that wraps the item's text.
-                                XmlNode linkfirstchhild = item.FirstChild;
-                                item.RemoveChild(linkfirstchhild);
-                                foreach (System.Xml.XmlNode hrefAttr in linkfirstchhild.Attributes)
+                                XmlNode linkFirstChild = item.FirstChild;
+                                item.RemoveChild(linkFirstChild);
+                                foreach (System.Xml.XmlNode hrefAttr in linkFirstChild.Attributes)
                                 {
                                     switch (hrefAttr.Name)
                                     {
@@ -120,9 +120,9 @@ namespace NordeLix
                                 // All three known targets, and a missing target, produce the same
                                 // anchor. Any other target value leaves the item without an
                                 // anchor.
-                                if (linkfirstchhild.Attributes.GetNamedItem("target") != null)
+                                if (linkFirstChild.Attributes.GetNamedItem("target") != null)
                                 {
-                                    switch (linkfirstchhild.Attributes.GetNamedItem("target").Value)
+                                    switch (linkFirstChild.Attributes.GetNamedItem("target").Value)
                                     {
                                         case "_self":
                                             item.InnerXml = "<a" + hrefTagInnerXML + ">" + item.InnerText + "</a>";
@@ -151,11 +151,11 @@ namespace NordeLix
                         }
 
                         //Replacing Closed Tags
-                        foreach (System.Xml.XmlNode ml in xmldoc.GetElementsByTagName("newline"))
+                        foreach (System.Xml.XmlNode newline in xmldoc.GetElementsByTagName("newline"))
                         {
                             // Each newline element is turned into a br tag by rewriting its
                             // serialized text. For example, "<newline />" becomes "<br />".
-                            htmlBody = htmlBody.Replace(ml.OuterXml, ml.OuterXml.Replace("newline", "br"));
+                            htmlBody = htmlBody.Replace(newline.OuterXml, newline.OuterXml.Replace("newline", "br"));
                         }
 
                         // The "mybase64String" marker is removed, and each tab element is rendered
@@ -171,26 +171,26 @@ namespace NordeLix
 
                 // This path runs whenever the DXL export contains any "picture" element. The MIME
                 // path below is only reached when it contains none.
-                if (xnodlsubSub.Count > 0 || xnodlsubSub.Count > 0 & istherehotspot == true)
+                if (pictures.Count > 0)
                 {
                     try
                     {
                         int cnt = sSAList.Count;
 
-                        foreach (System.Xml.XmlNode nd in xnodlsubSub)
+                        foreach (System.Xml.XmlNode picture in pictures)
                         {
                             string xmlTags = string.Empty;
                             // The content ID is the universal ID followed by a per-picture counter
                             // that goes on after the hotspot images' counter.
                             string imgname = notesDoc.UniversalID.ToString() + (cnt++).ToString();
-                            foreach (System.Xml.XmlNode imgAttr in nd.Attributes)
+                            foreach (System.Xml.XmlNode imgAttr in picture.Attributes)
                             {
                                 xmlTags = xmlTags + " " + imgAttr.Name + "=\"" + imgAttr.Value + "\" ";
 
                             }
                             xmlTags = xmlTags + ">";
                             //Creating attachment objects 
-                            sSAList.Add(new SubSubAttachment(nd.FirstChild.Name, imgname, nd.FirstChild.InnerText.Trim('\n'), nd.ParentNode, xmlTags));
+                            sSAList.Add(new SubSubAttachment(picture.FirstChild.Name, imgname, picture.FirstChild.InnerText.Trim('\n'), picture.ParentNode, xmlTags));
                         }
 
                         //Assigning Attachment objects to item tag.
@@ -209,9 +209,9 @@ namespace NordeLix
                                 try
                                 {
                                     attribTags = string.Empty;
-                                    System.Xml.XmlNode linkfirstchhild = item.FirstChild;
-                                    item.RemoveChild(linkfirstchhild);
-                                    foreach (System.Xml.XmlNode hrefAttr in linkfirstchhild.Attributes)
+                                    System.Xml.XmlNode linkFirstChild = item.FirstChild;
+                                    item.RemoveChild(linkFirstChild);
+                                    foreach (System.Xml.XmlNode hrefAttr in linkFirstChild.Attributes)
                                     {
                                         switch (hrefAttr.Name)
                                         {
@@ -224,9 +224,9 @@ namespace NordeLix
                                         }
                                     }
 
-                                    if (linkfirstchhild.Attributes.GetNamedItem("target") != null)
+                                    if (linkFirstChild.Attributes.GetNamedItem("target") != null)
                                     {
-                                        switch (linkfirstchhild.Attributes.GetNamedItem("target").Value)
+                                        switch (linkFirstChild.Attributes.GetNamedItem("target").Value)
                                         {
 
                                             case "_self":
@@ -261,14 +261,14 @@ namespace NordeLix
                                 }
                                 else if (node.Name == "frameparent")
                                 {
-                                    htmlBody = htmlBody + recursiveList((System.Xml.XmlNode)node) + "</p>";
+                                    htmlBody = htmlBody + ToHtmlTable(node) + "</p>";
                                 }
                             }
 
                             //Replacing Closed Tags
-                            foreach (System.Xml.XmlNode ml in xmldoc.GetElementsByTagName("newline"))
+                            foreach (System.Xml.XmlNode newline in xmldoc.GetElementsByTagName("newline"))
                             {
-                                htmlBody = htmlBody.Replace(ml.OuterXml, ml.OuterXml.Replace("newline", "br"));
+                                htmlBody = htmlBody.Replace(newline.OuterXml, newline.OuterXml.Replace("newline", "br"));
                             }
 
 
@@ -285,17 +285,17 @@ namespace NordeLix
                 }
                 else if (mimeItem != null)
                 {
-                    Domino.NotesMIMEEntity Nme = mimeItem.GetMIMEEntity();
+                    Domino.NotesMIMEEntity bodyEntity = mimeItem.GetMIMEEntity();
 
-                    if (Nme != null)
+                    if (bodyEntity != null)
                     {
-                        if (Nme.ContentType.ToString() == "multipart")
+                        if (bodyEntity.ContentType.ToString() == "multipart")
                         {
                             Domino.NotesMIMEEntity nextMe = null;
                             // This walks the MIME tree depth first: first child, then next
                             // sibling, then the parent's next sibling. The loop ends when none of
                             // these exists.
-                            for (Domino.NotesMIMEEntity child = Nme.GetFirstChildEntity(); child != null; child = nextMe)
+                            for (Domino.NotesMIMEEntity child = bodyEntity.GetFirstChildEntity(); child != null; child = nextMe)
                             {
                                 Domino.MIME_ENCODING eCoding = child.Encoding;
                                 // Quoted-printable parts go through RepairHTML. Parts with other
@@ -321,7 +321,7 @@ namespace NordeLix
                                     else if (child.ContentSubType.ToString() == "plain")
                                     {
                                         string plainTxt = child.ContentAsText;
-                                        body = body + RepairHTML(plainTxt).Replace("wordpad\">", "wordpad\">");
+                                        body = body + RepairHTML(plainTxt);
                                         bodyType = string.Empty;
                                     }
 
@@ -361,14 +361,14 @@ namespace NordeLix
                         }
                         else
                         {
-                            Domino.MIME_ENCODING eCoding = Nme.Encoding;
+                            Domino.MIME_ENCODING eCoding = bodyEntity.Encoding;
                             if (eCoding.ToString() == "quoted-printable")
                             {
                                 try
                                 {
-                                    if (Nme.ContentSubType.ToString() == "html")
+                                    if (bodyEntity.ContentSubType.ToString() == "html")
                                     {
-                                        string htmlTxt = Nme.ContentAsText;
+                                        string htmlTxt = bodyEntity.ContentAsText;
                                         htmlTxt = RepairHTML(htmlTxt);
                                         htmlTxt = htmlTxt.Replace("3D\"panel\"", "3D\"panel\" align=left ");
                                         // Newlines are removed from a single-part quoted-printable
@@ -377,9 +377,9 @@ namespace NordeLix
                                         htmlBody = htmlBody + htmlTxt;
                                         bodyType = "html";
                                     }
-                                    else if (Nme.ContentSubType.ToString() == "plain")
+                                    else if (bodyEntity.ContentSubType.ToString() == "plain")
                                     {
-                                        string txt = Nme.ContentAsText;
+                                        string txt = bodyEntity.ContentAsText;
                                         body = body + RepairHTML(txt);
                                         bodyType = string.Empty;
                                     }
@@ -392,16 +392,16 @@ namespace NordeLix
                             {
                                 try
                                 {
-                                    if (Nme.ContentSubType.ToString() == "html")
+                                    if (bodyEntity.ContentSubType.ToString() == "html")
                                     {
                                         // A non-quoted-printable single-part HTML body replaces,
                                         // rather than appends to, any text gathered so far.
-                                        htmlBody = Nme.ContentAsText;
+                                        htmlBody = bodyEntity.ContentAsText;
                                         bodyType = "html";
                                     }
-                                    else if (Nme.ContentSubType.ToString() == "plain")
+                                    else if (bodyEntity.ContentSubType.ToString() == "plain")
                                     {
-                                        body = body + Nme.ContentAsText;
+                                        body = body + bodyEntity.ContentAsText;
                                         bodyType = string.Empty;
                                     }
                                 }
@@ -471,7 +471,7 @@ namespace NordeLix
                             // been stripped.
                             if (bodyType == string.Empty)
                             {
-                                htmlBody = ConvertToPlainHTML(htmlBody.Replace("wordpad\">", "wordpad\">"));
+                                htmlBody = ConvertToPlainHTML(htmlBody);
                             }
 
                         }
@@ -508,7 +508,7 @@ namespace NordeLix
                                 body = body.Replace("=92", string.Empty);
                                 body = body.Replace("=20", " ");
                                 body = body.Replace("3D\"panel\" align=left " + System.Environment.NewLine, string.Empty);
-                                htmlBody = ConvertToPlainHTML(body.Replace("wordpad\">", "wordpad\">"));
+                                htmlBody = ConvertToPlainHTML(body);
                             }
                         }
                     }
@@ -539,11 +539,11 @@ namespace NordeLix
                 if (htmlBody.Contains("<IMG class=objHtml src=\""))
                 {
                     string richTextData = string.Empty;
-                    foreach (System.Xml.XmlNode nd in xmldoc.GetElementsByTagName("item"))
+                    foreach (System.Xml.XmlNode item in xmldoc.GetElementsByTagName("item"))
                     {
-                        if (nd.Attributes.GetNamedItem("name").InnerText == "Body")
+                        if (item.Attributes.GetNamedItem("name").InnerText == "Body")
                         {
-                            richTextData = richTextData + RepairHTML(nd.FirstChild.InnerXml + "</p>");
+                            richTextData = richTextData + RepairHTML(item.FirstChild.InnerXml + "</p>");
                         }
                     }
                     sSAList = GetImages(richTextData);

@@ -50,9 +50,9 @@ namespace NordeLix
             strData = strData.Replace(@"\\", @"\");
             // Removes RTF control words such as \par or \fs20: a backslash, then letters, then
             // digits. Replace removes every occurrence of each match at once.
-            Regex LT = new Regex(@"\\[a-zA-Z]*[0-9]*");
+            Regex controlWord = new Regex(@"\\[a-zA-Z]*[0-9]*");
 
-            m = LT.Match(strData);
+            m = controlWord.Match(strData);
 
             while (m.Success)
             {
@@ -66,9 +66,9 @@ namespace NordeLix
         /// Each block begins at a "_NewContent-" marker. Any parse failure stops the scan and
         /// returns the blocks collected so far.
         /// </summary>
-        private List<DQCKBlob> ExtractDQBlobsFromBody(string sBody)
+        private List<ContentBlob> ExtractContentBlobsFromBody(string sBody)
         {
-            List<DQCKBlob> DQCKBlobsList = new List<DQCKBlob>();
+            List<ContentBlob> contentBlobs = new List<ContentBlob>();
             int idx1 = sBody.IndexOf("_NewContent-");
             while (idx1 > -1)
             {
@@ -99,7 +99,7 @@ namespace NordeLix
                     // "ab'cd'", and with no quote it becomes empty.
                     idx2 = filedata.LastIndexOf("'");
                     filedata = filedata.Substring(0, (idx2 + 1));
-                    DQCKBlobsList.Add(new DQCKBlob(fileext, header, filedata, null, null));
+                    contentBlobs.Add(new ContentBlob(fileext, header, filedata, null, null));
                     // The next search starts six characters past the following "><".
                     sBody = sBody.Substring(sBody.IndexOf("><") + 6);
                     idx1 = sBody.IndexOf("_NewContent-");
@@ -109,7 +109,7 @@ namespace NordeLix
                     break;
                 }
             }
-            return DQCKBlobsList;
+            return contentBlobs;
         }
 
         #region MIME Header & Body proccessing
@@ -124,9 +124,7 @@ namespace NordeLix
             {
                 string strRawData = null;
                 string strBuiltMime = null;
-                string strContentType = mEntity.ContentType;
                 strRawData = mEntity.Headers;
-                string strEncoding = mEntity.Encoding.ToString();
 
                 //Handle imaged through multipart/related
                 if (!strRawData.Contains("multipart/related"))
@@ -143,7 +141,6 @@ namespace NordeLix
                 }
 
                 //Check if there is further nested body entities
-                String strtemp = mEntity.Preamble;
                 NotesMIMEEntity entity = mEntity.GetFirstChildEntity();
                 while (entity != null)
                 {
@@ -167,7 +164,6 @@ namespace NordeLix
             try
             {
                 string strRawData = null;
-                string strBuiltMime = null;
                 string strContentType = mimeEntity.ContentType;
 
                 strRawData = mimeEntity.Headers;
@@ -179,20 +175,13 @@ namespace NordeLix
                     mimeEntity.EncodeContent((MIME_ENCODING.ENC_BASE64));
                     strRawData = mimeEntity.Headers;
                 }
-                String strtemp = mimeEntity.Preamble;
                 sw.Write(mimeEntity.BoundaryStart);
-
-                if ((strBuiltMime != null) && !strBuiltMime.EndsWith("=0A"))
-                {
-                    sw.WriteLine(string.Empty);
-                }
                 sw.WriteLine(strRawData);
                 sw.WriteLine();
                 sw.Write(mimeEntity.ContentAsText);
 
                 if ((strContentType.StartsWith("multipart")))
                 {
-                    strtemp = mimeEntity.Preamble;
                     NotesMIMEEntity entity = mimeEntity.GetFirstChildEntity();
                     while (entity != null)
                     {
@@ -216,7 +205,6 @@ namespace NordeLix
 
         public MapiMessage ToMapiMessage(NotesDocument Mail)
         {
-            MapiMessage msgOut = new MapiMessage();
             Aspose.Email.Mail.MailMessage msgIn = new Aspose.Email.Mail.MailMessage();
 
             //Set ConvertMime to false here for phase 1 of conversion
@@ -233,7 +221,7 @@ namespace NordeLix
                 {
                     while (mimeEntity != null)
                     {
-                        RecursiveEntityRead((sw), mimeEntity);
+                        RecursiveEntityRead(sw, mimeEntity);
                         mimeEntity = mimeEntity.GetNextSibling();
                     }
                     // Rewind the stream before loading, since the writer left it at the end of the

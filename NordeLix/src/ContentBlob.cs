@@ -1,7 +1,7 @@
 namespace NordeLix
 {
     /// <summary>One block of a body's "_NewContent-" content: its file extension, header, data and two further values.</summary>
-    public class DQCKBlob
+    public class ContentBlob
     {
         public readonly string FileExtension;
         public readonly string Header;
@@ -9,7 +9,7 @@ namespace NordeLix
         public readonly object Fourth;
         public readonly object Fifth;
 
-        public DQCKBlob(string fileExtension, string header, string fileData, object fourth, object fifth)
+        public ContentBlob(string fileExtension, string header, string fileData, object fourth, object fifth)
         {
             FileExtension = fileExtension;
             Header = header;
