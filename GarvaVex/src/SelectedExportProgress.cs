@@ -24,21 +24,20 @@ namespace GarvaVex
         private bool DateFilter;
         private DateTime From;
         private DateTime To;
-        private string NammingConvention;
+        private string NamingConvention;
         Thread ExportingThread;
         /// <summary>
         /// These characters are replaced with '-' in subject and sender so they cannot break the
         /// file path.
         /// </summary>
-        char[] ic = new char[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|', '[', ']', '^', '`', '~' };
-        char[] c = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '(', ')', ' ' };
+        char[] invalidFileNameChars = new char[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|', '[', ']', '^', '`', '~' };
 
         public SelectedExportProgress(List<MapiMessage> messages, string name, string path, string format, bool datefilter, DateTime from, DateTime to)
         {
             InitializeComponent();
             Messages = messages;
             DestinationPath = path;
-            NammingConvention = name;
+            NamingConvention = name;
             Format = format;
             DateFilter = datefilter;
             From = from;
@@ -51,7 +50,7 @@ namespace GarvaVex
             Client = client;
             Messages = messages;
             DestinationPath = path;
-            NammingConvention = name;
+            NamingConvention = name;
             Format = format;
             DateFilter = datefilter;
             From = from;
@@ -200,7 +199,7 @@ namespace GarvaVex
                 }
                 else
                 {
-                    foreach (char c in ic)
+                    foreach (char c in invalidFileNameChars)
                     {
                         subject = subject.Replace(c, '-');
                     }
@@ -209,12 +208,12 @@ namespace GarvaVex
                 // A missing sender name becomes empty, which leaves a leading "-" in the From
                 // patterns.
                 string sender = message.SentRepresentingName ?? string.Empty;
-                foreach (char ch in ic)
+                foreach (char ch in invalidFileNameChars)
                 {
                     sender = sender.Replace(ch, '-');
                 }
 
-                switch (NammingConvention)
+                switch (NamingConvention)
                 {
                     case "Subject":
                         SaveAs(message, DestinationPath + "/" + subject, Format);
@@ -258,21 +257,21 @@ namespace GarvaVex
         {
             // Every file format is produced from this converted MailMessage. ConvertAsTnef matches
             // the conversion used for the mailbox upload.
-            MailMessage tempmessage = message.ToMailMessage(new MailConversionOptions { ConvertAsTnef = true });
+            MailMessage mailMessage = message.ToMailMessage(new MailConversionOptions { ConvertAsTnef = true });
 
             switch (Format)
             {
                 case "emlx":
-                    tempmessage.Save(AppendFileNumberIfExists((path + ".emlx"), ".emlx"), new EmlSaveOptions(MailMessageSaveType.EmlxFormat));
+                    mailMessage.Save(AppendFileNumberIfExists((path + ".emlx"), ".emlx"), new EmlSaveOptions(MailMessageSaveType.EmlxFormat));
                     break;
                 case "eml":
-                    tempmessage.Save(AppendFileNumberIfExists(path + ".eml", ".eml"), SaveOptions.DefaultEml);
+                    mailMessage.Save(AppendFileNumberIfExists(path + ".eml", ".eml"), SaveOptions.DefaultEml);
                     break;
                 case "html":
-                    tempmessage.Save(AppendFileNumberIfExists(path + ".html", ".html"), SaveOptions.DefaultHtml);
+                    mailMessage.Save(AppendFileNumberIfExists(path + ".html", ".html"), SaveOptions.DefaultHtml);
                     break;
                 case "mhtml":
-                    tempmessage.Save(AppendFileNumberIfExists(path + ".mhtml", ".mhtml"), SaveOptions.DefaultMhtml);
+                    mailMessage.Save(AppendFileNumberIfExists(path + ".mhtml", ".mhtml"), SaveOptions.DefaultMhtml);
                     break;
                 case "rtf":
                     // FileMode.Create would overwrite, but the name has already been made unique.
@@ -282,14 +281,14 @@ namespace GarvaVex
                         // The body text becomes an RTF document: backslashes and braces are
                         // escaped, line breaks become paragraphs, and characters beyond ASCII
                         // become Unicode escapes.
-                        string text = Regex.Replace((tempmessage.Body ?? string.Empty).Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}"), @"\r?\n", @"\par ");
+                        string text = Regex.Replace((mailMessage.Body ?? string.Empty).Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}"), @"\r?\n", @"\par ");
                         tw.Write(@"{\rtf1\ansi " + Regex.Replace(text, @"[^\x00-\x7F]", m => @"\u" + (short)m.Value[0] + "?") + "}");
                         tw.Flush();
                     }
                     break;
                 default:
                     // Any unrecognised format is saved as EML.
-                    tempmessage.Save(AppendFileNumberIfExists(path + ".eml", ".eml"), SaveOptions.DefaultEml);
+                    mailMessage.Save(AppendFileNumberIfExists(path + ".eml", ".eml"), SaveOptions.DefaultEml);
                     break;
             }
         }
@@ -318,10 +317,10 @@ namespace GarvaVex
                 Match match = endsInFileCount.Match(fileName);
                 // The space before the counter is added only when the name had no counter. A plain
                 // "Report" becomes "Report (1)", and an existing " (n)" keeps its own space.
-                string saftygap = " ";
+                string spaceBeforeCount = " ";
                 if (match.Success)
                 {
-                    saftygap = string.Empty;
+                    spaceBeforeCount = string.Empty;
                     string fileCountText = match.Groups[1].Captures[0].Value;
                     fileCount = int.Parse(fileCountText);
                     // This removes every "(n)" with the same number from the name, not only the
@@ -333,7 +332,7 @@ namespace GarvaVex
                 do
                 {
                     fileCount++;
-                    file = Path.Combine(directory, String.Format("{0}{3}({1}){2}", fileName, fileCount, extension, saftygap));
+                    file = Path.Combine(directory, String.Format("{0}{3}({1}){2}", fileName, fileCount, extension, spaceBeforeCount));
                 }
                 while (File.Exists(file));
             }
