@@ -2,7 +2,6 @@ namespace NordeLix
 {
     #region
     using System;
-    using System.Collections.Generic;
     using System.IO;
     using System.Xml;
 
